@@ -1,4 +1,10 @@
+using System;
 using System.Diagnostics;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Remoting.Lifetime;
+using System.Runtime.Remoting.Services;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -43,6 +49,39 @@ namespace Tests
           if (!server.HasExited)
             server.Kill();
         }
+      }
+    }
+
+    // Keeps the object that the server side creates for a client.
+    class Tracker : ITrackingHandler
+    {
+      public MarshalByRefObject Object;
+      public void MarshaledObject(object obj, ObjRef or) { if (obj is RemoteAsynch.RemoteObj) Object = (MarshalByRefObject)obj; }
+      public void UnmarshaledObject(object obj, ObjRef or) { }
+      public void DisconnectedObject(object obj) { }
+    }
+
+    // Sets up the server as Server.cs does, but in this process, so the object's lease can be read.
+    [Fact]
+    public void TheClientLeavesItsObjectNoLongerThanTheServersDefaultLease()
+    {
+      var tracker = new Tracker();
+      var channel = new TcpServerChannel(8086);
+      TrackingServices.RegisterTrackingHandler(tracker);
+      ChannelServices.RegisterChannel(channel, false);
+      try
+      {
+        RemotingConfiguration.RegisterActivatedServiceType(typeof(RemoteAsynch.RemoteObj));
+        AssertClientRan(Programs.Run("Client.exe"));
+
+        var lease = (ILease)RemotingServices.GetLifetimeService(tracker.Object);
+        Assert.True(lease.CurrentLeaseTime < LifetimeServices.LeaseTime, lease.CurrentLeaseTime.ToString());
+      }
+      finally
+      {
+        channel.StopListening(null);
+        ChannelServices.UnregisterChannel(channel);
+        TrackingServices.UnregisterTrackingHandler(tracker);
       }
     }
 

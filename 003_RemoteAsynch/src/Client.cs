@@ -68,9 +68,9 @@ namespace RemoteAsynch
         client.Configure("localhost", 8086);
         RemoteObj ro = new RemoteObj();
         lease = (ILease)RemotingServices.GetLifetimeService(ro);
-        // Extends the lease so the server keeps this object, and its running sum, alive through
-        // the whole demo.
-        lease.Renew(TimeSpan.FromHours(12));
+        // Renews the lease so the server keeps this object, and its running sum, alive through
+        // the whole demo, and not for long after it.
+        lease.Renew(TimeSpan.FromMinutes(1));
 
         //-<Demonstrate running on client thread >
         display.ThreadID("client main").Line();
@@ -126,9 +126,9 @@ namespace RemoteAsynch
       }
       finally
       {
-        // Renewing to zero lets the server reclaim the object now instead of waiting out the
-        // lease; lease stays null if activation failed, so nothing is renewed then.
-        if (lease != null)            // quicker than timing out
+        // Renew only ever lengthens a lease, so zero leaves it to run out on its own; lease
+        // stays null if activation failed, so nothing is renewed then.
+        if (lease != null)
           lease.Renew(TimeSpan.FromSeconds(0));
         Console.Write("\n\n");
       }
