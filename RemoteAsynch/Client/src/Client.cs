@@ -129,7 +129,7 @@ namespace RemoteAsynch
         // Renew only ever lengthens a lease, so zero leaves it to run out on its own; lease
         // stays null if activation failed, so nothing is renewed then.
         if (lease != null)
-          lease.Renew(TimeSpan.FromSeconds(0));
+          lease.Renew(TimeSpan.Zero);
         Console.Write("\n\n");
       }
     }
